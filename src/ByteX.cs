@@ -64,7 +64,7 @@ namespace digiMIX18
 
         public void sendData()
         {
-
+            CMDSender.Sendbyte(data);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -103,6 +104,20 @@ namespace PresetUtility.Tests
             Assert.Equal(new byte[] { 1, 0x20, 3, 11, 1, 23, 2, 5, 0x2f, 0, 0x40 }, link.Read(11));
             XCoreData.shareData().send_BackupPresets();
             Assert.Equal(new byte[] { 1, 0x20, 3, 13, 1, 23, 2, 5, 0x2f, 0, 0, 0, 0x40 }, link.Read(13));
+        }
+
+        [Fact]
+        public void ByteXFrameGoesOutWholeWithItsChecksum()
+        {
+            ByteX frame = new ByteX(16, 0x0102, 3, 4);
+            frame.GetDataWithSourceAndCheckData(new byte[] { 9, 8, 7 });
+
+            frame.sendData();
+
+            byte[] sent = link.Read(16);
+            Assert.Equal(new byte[] { 1, 0x20, 3, 0, 16, 0, 2, 3, 4, 1, 2, 9, 8, 7, 0, 0x40 }, sent.Select((b, i) => i == 14 ? (byte)0 : b));
+            // The checksum is the XOR of all the other bytes, so the whole frame XORs to zero.
+            Assert.Equal(0, sent.Aggregate(0, (sum, b) => sum ^ b));
         }
     }
 }
