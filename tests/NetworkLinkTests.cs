@@ -29,6 +29,7 @@ namespace PresetUtility.Tests
             Mixer.ReadTimeout = 5000;
             Assert.True(connected.Wait(5000));
             CMDSender.accestype = 0;
+            // Ids above 99 show that they are split by 100.
             CMDSender.appID = 123;
             CMDSender.deviceID = 205;
         }
