@@ -39,7 +39,9 @@ namespace PresetUtility.Tests
             byte[] data = new byte[length];
             for (int read = 0; read < length;)
             {
-                read += Mixer.Read(data, read, length - read);
+                int count = Mixer.Read(data, read, length - read);
+                Assert.True(count > 0, "the link closed");
+                read += count;
             }
             return data;
         }
