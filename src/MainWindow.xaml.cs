@@ -304,6 +304,14 @@ namespace digiMIX18
                                 m_recCmd.Clear();
                             }
                             break;
+                        default:
+                            // Any other frame that has reached its length byte without the
+                            // trailer, or whose length byte is below eleven, can never complete.
+                            if (m_recCmd.Count >= m_recCmd[3])
+                            {
+                                m_recCmd.Clear();
+                            }
+                            break;
                     }
                 }
             }
@@ -647,7 +655,10 @@ namespace digiMIX18
                             {
                                 ComCilent.comCilent.connect(connevtCom);
                             }
-                            catch { }
+                            catch (Exception cept)
+                            {
+                                MessageBox.Show("Com connect failed.\t" + cept.Message);
+                            }
                         }
                     }
                 }
