@@ -323,8 +323,7 @@ namespace digiMIX18
         /// <param name="mpos"></param>
         public void sendMSG_NoteToProgresUpdate(int mpos)
         {
-            int LParam = 406;
-            OnTransComplete(mpos, LParam);
+            OnTransComplete(mpos, FinalConst.MSG_BAR_UPDATE);
         }
 
         /// <summary>
@@ -504,8 +503,7 @@ namespace digiMIX18
         #region memory import update
         private void sendMSG_NoteToProgresMemimport(int mpos)
         {
-            int LParam = 411;
-            OnTransComplete(mpos, LParam);
+            OnTransComplete(mpos, FinalConst.MSG_BAR_MemImport);
         }
         #endregion
 
@@ -835,8 +833,7 @@ namespace digiMIX18
         /// <param name="flag"></param>
         public void sendMSG_NoteToRollBack(int flag)
         {
-            int LParam = 407;
-            OnTransComplete(flag, LParam);
+            OnTransComplete(flag, FinalConst.MSG_MEMRP_CANCEL);
         }
 
         public void setMemoryLock(bool sts)
@@ -871,35 +868,32 @@ namespace digiMIX18
         {
             switch (LParam)
             {
-                case 407:
+                case FinalConst.MSG_MEMRP_CANCEL:
                     this.Dispatcher.InvokeAsync(() =>
                    {
-                       int MByte = WParam;
                        // A flag of 1 unlocks the buttons and hides the progress grid; 0 locks the
                        // buttons during a transfer and shows the grid.
-                       this.setMemoryLock(MByte == 1);
+                       this.setMemoryLock(WParam == 1);
                    });
                     break;
-                case 406:
+                case FinalConst.MSG_BAR_UPDATE:
                     this.Dispatcher.InvokeAsync(() =>
                   {
-                      int MByte = WParam;
-                      this.setBarPos(MByte);
+                      this.setBarPos(WParam);
                       // max is never assigned in this class and stays 0, so this branch hides the
                       // bar only when a position of 0 is reported.
-                      if (MByte == max)
+                      if (WParam == max)
                       {
                           progrid.Visibility = Visibility.Hidden;
                       }
 
                   });
                     break;
-                case 411:
+                case FinalConst.MSG_BAR_MemImport:
                     this.Dispatcher.InvokeAsync(() =>
                     {
-                        int MByte = WParam;
-                        this.setBarPos(MByte);
-                        if (MByte == 30)
+                        this.setBarPos(WParam);
+                        if (WParam == FinalConst.MAX_MEMORY_PACKAGE)
                         {
                             progrid.Visibility = Visibility.Hidden;
                         }
