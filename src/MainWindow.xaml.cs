@@ -281,7 +281,7 @@ namespace digiMIX18
                 {
                     return;
                 }
-                else if (m_recCmd.Count == m_recCmd[3] && (m_recCmd[m_recCmd.Count - 1] == 64))
+                else if (m_recCmd.Count == m_recCmd[3] && (m_recCmd[m_recCmd.Count - 1] == FinalConst.UTRAL_End))
                 {
                     converToData(m_recCmd);
                     m_recCmd.Clear();
@@ -294,11 +294,11 @@ namespace digiMIX18
                     byte memoryCmd = m_recCmd[CMD_index];
                     switch (memoryCmd)
                     {
-                        case 0x2f:
+                        case FinalConst.CMD_MEMORY_EXPORT:
                             // Sizes per type: scene and current scene 4612, DSP 2892, DFX 2300,
                             // GEQ 3276. A buffer that never reaches one of these keeps growing
                             // until the connect button clears it.
-                            if ((m_recCmd.Count == 4612 && m_recCmd[9] == 0x04) || (m_recCmd.Count == 4612 && m_recCmd[9] == 0x05) || (m_recCmd.Count == 2892 && m_recCmd[9] == 0x01) || (m_recCmd.Count == 2300 && m_recCmd[9] == 0x03) || (m_recCmd.Count == 3276 && m_recCmd[9] == 0x02))
+                            if ((m_recCmd.Count == 4612 && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_SCENE) || (m_recCmd.Count == 4612 && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_CURRENT_SCENE) || (m_recCmd.Count == 2892 && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_FATDSP) || (m_recCmd.Count == 2300 && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_DFX) || (m_recCmd.Count == 3276 && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_GEQ))
                             {
                                 converToData(m_recCmd);
                                 m_recCmd.Clear();
@@ -338,7 +338,7 @@ namespace digiMIX18
             switch (memoryCmd)
             {
                 #region backup modle packet
-                case 0x2f:
+                case FinalConst.CMD_MEMORY_EXPORT:
                     ///MODE_UPDATE
                     byte memoryType = data[9];
                     byte memoryPacket = data[10];
@@ -346,9 +346,9 @@ namespace digiMIX18
                     // Packet numbers run from 1 to 30, and the bar maximum is 30, so the packet
                     // number itself is the progress position; for example, packet 15 shows 50%.
                     sendMSG_NoteToProgresUpdate(memoryPacket);
-                    switch (memoryType)
+                    switch ((MODE_EXPORT_TYPE)memoryType)
                     {
-                        case 0x04:
+                        case MODE_EXPORT_TYPE.MODE_SCENE:
                             #region Scene Memory
                             // Scene packets 1 to 24 map to slots 0 to 23. A packet whose number or
                             // length does not match is ignored, but it still moves the progress
@@ -362,7 +362,7 @@ namespace digiMIX18
                             }
                             break;
                         #endregion
-                        case 0x01:
+                        case MODE_EXPORT_TYPE.MODE_FATDSP:
                             #region DSP
                             if ((memoryPacket >= 25) && (memoryPacket <= 26) && (data.Count() == 2892))
                             {
@@ -374,7 +374,7 @@ namespace digiMIX18
                             }
                             break;
                         #endregion
-                        case 0x03:
+                        case MODE_EXPORT_TYPE.MODE_DFX:
                             #region DFX
                             if ((memoryPacket >= 27) && (memoryPacket <= 28) && data.Count() == 2300)
                             {
@@ -384,7 +384,7 @@ namespace digiMIX18
                             }
                             break;
                         #endregion
-                        case 0x02:
+                        case MODE_EXPORT_TYPE.MODE_GEQ:
                             #region GEQ
                             if (memoryPacket == 29 && data.Count() == 3276)
                             {
@@ -393,7 +393,7 @@ namespace digiMIX18
                             }
                             break;
                         #endregion
-                        case 0x05:
+                        case MODE_EXPORT_TYPE.MODE_CURRENT_SCENE:
                             #region CurrentScene
                             Debug.WriteLine("MODE_CURRENT_SCENE");
                             // Packet 30 is the last one, so the file is written only after every
@@ -420,7 +420,7 @@ namespace digiMIX18
                 #endregion
 
                 #region update modle packet
-                case 0x30:
+                case FinalConst.CMD_MEMORY_ImportReturn:
                     byte memoryTypeU = data[9];
                     byte memoryPacketU = data[10];
                     sendMSG_NoteToProgresMemimport(memoryPacketU);
@@ -432,9 +432,9 @@ namespace digiMIX18
                     // Restore is driven by acknowledgements: each 0x30 reply for packet N sends
                     // packet N+1. Scenes 1 to 23 send the next scene, 24 starts DSP, 26 starts
                     // DFX, 28 starts GEQ and 29 starts the current scene.
-                    switch (memoryTypeU)
+                    switch ((MODE_EXPORT_TYPE)memoryTypeU)
                     {
-                        case 0x04: //scence
+                        case MODE_EXPORT_TYPE.MODE_SCENE: //scence
                             // The scene index passed is the packet just acknowledged, so
                             // acknowledging scene packet k sends slot k, the (k+1)th scene; the
                             // first scene, slot 0, is sent by restorePresets.
@@ -451,7 +451,7 @@ namespace digiMIX18
                                 System.Diagnostics.Debug.WriteLine("memory import over.............................");
                             }
                             break;
-                        case 0x01: //DSP
+                        case MODE_EXPORT_TYPE.MODE_FATDSP: //DSP
                             if (memoryPacketU == 25)
                             {
                                 CMDSender.sendCMD_MemoryImport_FatChanel(1);
@@ -461,7 +461,7 @@ namespace digiMIX18
                                 CMDSender.sendCMD_MemoryImport_DFX(0);
                             }
                             break;
-                        case 0x03: //DFX
+                        case MODE_EXPORT_TYPE.MODE_DFX: //DFX
                             if (memoryPacketU == 27)
                             {
                                 CMDSender.sendCMD_MemoryImport_DFX(1);
@@ -471,13 +471,13 @@ namespace digiMIX18
                                 CMDSender.sendCMD_MemoryImport_GEQ();
                             }
                             break;
-                        case 0x02: //GEQ
+                        case MODE_EXPORT_TYPE.MODE_GEQ: //GEQ
                             if (memoryPacketU == 29)
                             {
                                 CMDSender.sendCMD_MemoryImport_CurrentScence();
                             }
                             break;
-                        case 0x05: //current scence
+                        case MODE_EXPORT_TYPE.MODE_CURRENT_SCENE: //current scence
                             if (memoryPacketU == 30)
                             {
                                 this.sendMSG_NoteToRollBack(1);
