@@ -298,7 +298,7 @@ namespace digiMIX18
                             // Sizes per type: scene and current scene 4612, DSP 2892, DFX 2300,
                             // GEQ 3276. A buffer that never reaches one of these keeps growing
                             // until the connect button clears it.
-                            if ((m_recCmd.Count == 4612 && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_SCENE) || (m_recCmd.Count == 4612 && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_CURRENT_SCENE) || (m_recCmd.Count == 2892 && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_FATDSP) || (m_recCmd.Count == 2300 && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_DFX) || (m_recCmd.Count == 3276 && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_GEQ))
+                            if ((m_recCmd.Count == FinalConst.EpromSeneLength && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_SCENE) || (m_recCmd.Count == FinalConst.EpromSeneLength && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_CURRENT_SCENE) || (m_recCmd.Count == FinalConst.EpromFatDSPLength && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_FATDSP) || (m_recCmd.Count == FinalConst.EpromDfxLength && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_DFX) || (m_recCmd.Count == FinalConst.EpromGEQLength && m_recCmd[9] == (byte)MODE_EXPORT_TYPE.MODE_GEQ))
                             {
                                 converToData(m_recCmd);
                                 m_recCmd.Clear();
@@ -353,9 +353,9 @@ namespace digiMIX18
                             // Scene packets 1 to 24 map to slots 0 to 23. A packet whose number or
                             // length does not match is ignored, but it still moves the progress
                             // bar.
-                            if ((memoryPacket >= 1) && (memoryPacket <= 24) && (data.Count() == 4612))
+                            if ((memoryPacket >= 1) && (memoryPacket <= FinalConst.MAX_SENEPRESET_NUM) && (data.Count() == FinalConst.EpromSeneLength))
                             {
-                                for (int i = 0; i < 4612; i++)
+                                for (int i = 0; i < FinalConst.EpromSeneLength; i++)
                                 {
                                     XCoreData.coreData.m_sceneMemory[memoryPacket - 1][i] = data[i];
                                 }
@@ -364,7 +364,7 @@ namespace digiMIX18
                         #endregion
                         case MODE_EXPORT_TYPE.MODE_FATDSP:
                             #region DSP
-                            if ((memoryPacket >= 25) && (memoryPacket <= 26) && (data.Count() == 2892))
+                            if ((memoryPacket >= 25) && (memoryPacket <= 26) && (data.Count() == FinalConst.EpromFatDSPLength))
                             {
                                 // DSP packets 25 and 26 map to slots 0 and 1; DFX packets 27 and
                                 // 28 below use the same offset scheme.
@@ -376,7 +376,7 @@ namespace digiMIX18
                         #endregion
                         case MODE_EXPORT_TYPE.MODE_DFX:
                             #region DFX
-                            if ((memoryPacket >= 27) && (memoryPacket <= 28) && data.Count() == 2300)
+                            if ((memoryPacket >= 27) && (memoryPacket <= 28) && data.Count() == FinalConst.EpromDfxLength)
                             {
                                 memorynum = memoryPacket - 27;
                                 for (int i = 0; i < data.Count(); i++)
@@ -386,7 +386,7 @@ namespace digiMIX18
                         #endregion
                         case MODE_EXPORT_TYPE.MODE_GEQ:
                             #region GEQ
-                            if (memoryPacket == 29 && data.Count() == 3276)
+                            if (memoryPacket == 29 && data.Count() == FinalConst.EpromGEQLength)
                             {
                                 for (int i = 0; i < data.Count(); i++) XCoreData.coreData.m_geqMemory[i] = data[i];
                                 Debug.WriteLine("receive geq packnum 29 over........");
@@ -399,7 +399,7 @@ namespace digiMIX18
                             // Packet 30 is the last one, so the file is written only after every
                             // other block has been stored; packets lost earlier leave whatever
                             // those slots last held.
-                            if (memoryPacket == 30 && data.Count() == 4612)
+                            if (memoryPacket == FinalConst.MAX_MEMORY_PACKAGE && data.Count() == FinalConst.EpromSeneLength)
                             {
                                 for (int i = 0; i < data.Count(); i++) XCoreData.coreData.m_currentSceneMemory[i] = data[i];
                                 fExportMemoryToFile();
@@ -438,15 +438,15 @@ namespace digiMIX18
                             // The scene index passed is the packet just acknowledged, so
                             // acknowledging scene packet k sends slot k, the (k+1)th scene; the
                             // first scene, slot 0, is sent by restorePresets.
-                            if (memoryPacketU >= 1 && memoryPacketU < 24)
+                            if (memoryPacketU >= 1 && memoryPacketU < FinalConst.MAX_SENEPRESET_NUM)
                             {
                                 CMDSender.sendCMD_MemoryImport_Scence(memoryPacketU);
                             }
-                            else if (memoryPacketU == 24)
+                            else if (memoryPacketU == FinalConst.MAX_SENEPRESET_NUM)
                             {
                                 CMDSender.sendCMD_MemoryImport_FatChanel(0);
                             }
-                            else if (memoryPacketU == 30)
+                            else if (memoryPacketU == FinalConst.MAX_MEMORY_PACKAGE)
                             {
                                 System.Diagnostics.Debug.WriteLine("memory import over.............................");
                             }
@@ -478,7 +478,7 @@ namespace digiMIX18
                             }
                             break;
                         case MODE_EXPORT_TYPE.MODE_CURRENT_SCENE: //current scence
-                            if (memoryPacketU == 30)
+                            if (memoryPacketU == FinalConst.MAX_MEMORY_PACKAGE)
                             {
                                 this.sendMSG_NoteToRollBack(1);
                             }
@@ -486,7 +486,7 @@ namespace digiMIX18
                     }
                     // Completion is checked here by packet number alone, whatever type byte came
                     // with it.
-                    if (memoryPacketU == 30)
+                    if (memoryPacketU == FinalConst.MAX_MEMORY_PACKAGE)
                     {
                         this.sendMSG_NoteToRollBack(1);
                         this.Dispatcher.InvokeAsync(() =>
@@ -523,8 +523,8 @@ namespace digiMIX18
             // The header string is 16 bytes, matching the offset that LoadMemoryFile skips. The
             // block order below must stay in step with LoadMemoryFile and with the 128976-byte
             // size check.
-            writer.Write(Encoding.Default.GetBytes("T20MemoryExport-"));
-            for (int scenenum = 0; scenenum < 24; scenenum++)
+            writer.Write(Encoding.Default.GetBytes(FinalConst.MEMORY_FILE_HEADER));
+            for (int scenenum = 0; scenenum < FinalConst.MAX_SENEPRESET_NUM; scenenum++)
             {
                 writer.Write(XCoreData.coreData.m_sceneMemory[scenenum]);
             }
@@ -680,7 +680,7 @@ namespace digiMIX18
                 setActiveBtn();
                 // The bar maximum is 30, one step per packet: 24 scenes, 2 DSP, 2 DFX, 1 GEQ and 1
                 // current scene.
-                setBarMaxPos(30);
+                setBarMaxPos(FinalConst.MAX_MEMORY_PACKAGE);
                 // The in-memory blocks are overwritten only when the user confirms, picks a file
                 // and the file has the exact size; otherwise the buttons are unlocked again.
                 if (LoadMemoryFile())
@@ -736,9 +736,9 @@ namespace digiMIX18
                         // the same order that fExportMemoryToFile writes them.
                         int memorySpots = 16;
                         //scence
-                        for (int i = 0; i < 24; i++)
+                        for (int i = 0; i < FinalConst.MAX_SENEPRESET_NUM; i++)
                         {
-                            for (int j = 0; j < 4612; j++)
+                            for (int j = 0; j < FinalConst.EpromSeneLength; j++)
                             {
                                 XCoreData.coreData.m_sceneMemory[i][j] = filebytes[memorySpots++];
                             }
@@ -747,7 +747,7 @@ namespace digiMIX18
                         //dsp
                         for (int i = 0; i < 2; i++)
                         {
-                            for (int j = 0; j < 2892; j++)
+                            for (int j = 0; j < FinalConst.EpromFatDSPLength; j++)
                             {
                                 XCoreData.coreData.m_dspMemory[i][j] = filebytes[memorySpots++];
                             }
@@ -756,20 +756,20 @@ namespace digiMIX18
                         //fx
                         for (int i = 0; i < 2; i++)
                         {
-                            for (int j = 0; j < 2300; j++)
+                            for (int j = 0; j < FinalConst.EpromDfxLength; j++)
                             {
                                 XCoreData.coreData.m_dfxMemory[i][j] = filebytes[memorySpots++];
                             }
                             Debug.WriteLine("m_dfxMemory:" + BitConverter.ToString(XCoreData.coreData.m_dfxMemory[i]));
                         }
                         //geq
-                        for (int j = 0; j < 3276; j++)
+                        for (int j = 0; j < FinalConst.EpromGEQLength; j++)
                         {
                             XCoreData.coreData.m_geqMemory[j] = filebytes[memorySpots++];
                         }
                         Debug.WriteLine("m_geqMemory:" + BitConverter.ToString(XCoreData.coreData.m_geqMemory));
                         //currentscene
-                        for (int i = 0; i < 4612; i++)
+                        for (int i = 0; i < FinalConst.EpromSeneLength; i++)
                         {
                             XCoreData.coreData.m_currentSceneMemory[i] = filebytes[memorySpots++];
                         }
@@ -802,7 +802,7 @@ namespace digiMIX18
             }
             else
             {
-                setBarMaxPos(30);
+                setBarMaxPos(FinalConst.MAX_MEMORY_PACKAGE);
                 // The output path is chosen before any request goes out, because
                 // fExportMemoryToFile writes to it once packet 30 arrives.
                 if (ExportMemoryToFile())
