@@ -23,7 +23,7 @@ namespace digiMIX18
             data[3] = (byte)(Len / 256);
             data[4] = (byte)(Len % 256);
 
-            data[5] = (byte)0;
+            data[5] = 0;
             data[6] = 2;
 
             data[7] = (byte)HighLocal_ID;

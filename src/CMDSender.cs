@@ -35,8 +35,7 @@ namespace digiMIX18
             LCommand lCmd = new LCommand(len, FinalConst.TYPE_STORE_PRESETS);
             lCmd.ID_Machine = appID;
             lCmd.Device_ID = deviceID;
-            byte[] data = new byte[len];
-            data = lCmd.getPackage_withoutDataArray();
+            byte[] data = lCmd.getPackage_withoutDataArray();
             IPProces.printAryByte("send store presets:-- ", data);
             CMDSender.Sendbyte(data);
         }
@@ -49,8 +48,7 @@ namespace digiMIX18
             LCommand lCmd = new LCommand(len, FinalConst.TYPE_STORE_PRESETS);
             lCmd.ID_Machine = appID;
             lCmd.Device_ID = deviceID;
-            byte[] data = new byte[len];
-            data = lCmd.getPackage_withoutDataArray();
+            byte[] data = lCmd.getPackage_withoutDataArray();
             IPProces.printAryByte("send backup presets:-- ", data);
             CMDSender.Sendbyte(data);
         }
@@ -143,7 +141,7 @@ namespace digiMIX18
 
             data[9] = 0;
 
-            data[10] = (byte)FinalConst.UTRAL_End;
+            data[10] = FinalConst.UTRAL_End;
 
             IPProces.printAryByte("sendCMD_MemoryExport:-- ", data);
             Sendbyte(data);

@@ -596,12 +596,11 @@ namespace digiMIX18
                         }
                         if (IoSocketProces.ioProc != null)
                         {
-                            string conip = connectionInfo.Text.Trim();
                             clearDevicGrid();
                             // A connection is tried only when the target shares a subnet with the
                             // address getIPAddress returns; otherwise no connection is made.
-                            if (IPProces.isInSameSubnet(IPProces.getIPAddress(), conip))
-                                IoSocketProces.ioProc.connectWithIP(conip);
+                            if (IPProces.isInSameSubnet(IPProces.getIPAddress(), ip))
+                                IoSocketProces.ioProc.connectWithIP(ip);
                             else
                             {
                                 IoSocketProces.ioProc.Disconnect();
@@ -919,8 +918,7 @@ namespace digiMIX18
             saveDlg.OverwritePrompt = true;
             if (saveDlg.ShowDialog() == true)
             {
-                string filepath = saveDlg.FileName;
-                data.mmemoryFilePath = filepath;
+                data.mmemoryFilePath = saveDlg.FileName;
                 return true;
             }
             return false;

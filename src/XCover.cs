@@ -27,8 +27,6 @@ namespace digiMIX18
         public static void setLedStatus(LED_Status ledst, Border led)
         {
             if (led == null) return;
-            Color color;
-            Brush brush;
             switch (ledst)
             {
                 case LED_Status.led_default:
@@ -37,9 +35,7 @@ namespace digiMIX18
                 case LED_Status.led_green:
                      // Green is built as pure RGB green each time, unlike the stock brushes used
                      // for grey and red.
-                     color = Color.FromArgb(255, 0, 255, 0);
-                     brush = new SolidColorBrush(color);
-                    led.Background = brush;
+                    led.Background = new SolidColorBrush(Color.FromArgb(255, 0, 255, 0));
                     break;
                 case LED_Status.led_red:
                     led.Background = Brushes.Red;
