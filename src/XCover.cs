@@ -35,7 +35,7 @@ namespace digiMIX18
                 case LED_Status.led_green:
                      // Green is built as pure RGB green each time, unlike the stock brushes used
                      // for grey and red.
-                    led.Background = new SolidColorBrush(Color.FromArgb(255, 0, 255, 0));
+                    led.Background = brushFromRGB(0, 255, 0);
                     break;
                 case LED_Status.led_red:
                     led.Background = Brushes.Red;
